@@ -298,6 +298,7 @@ namespace SymbolLookup
                 e.Result = lst;
                 doQuery(lst, mdp, CALInstrumentCategory.STOCKOPTION);
                 doQuery(lst, mdp, CALInstrumentCategory.INDEXOPTION);
+                e.Cancel = backgroundWorker1.CancellationPending;
             }
             catch (Exception ex)
             {
