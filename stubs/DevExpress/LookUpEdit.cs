@@ -32,12 +32,10 @@ namespace DevExpress.XtraEditors
 
         protected override void OnDropDown(EventArgs e)
         {
-            string text = Text;
             BeginUpdate();
             Items.Clear();
             Items.AddRange(Properties.Rows().ToArray());
             EndUpdate();
-            Text = text;
             base.OnDropDown(e);
         }
 
