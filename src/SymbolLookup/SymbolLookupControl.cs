@@ -287,13 +287,13 @@ namespace SymbolLookup
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
             CALMarketDataProvider mdp = null;
-            if (MarketDataProvider != null)
-                mdp = MarketDataProvider;
-            else
-                mdp = new CALMarketDataProvider(UserId, Password, false);
-
             try
             {
+                if (MarketDataProvider != null)
+                    mdp = MarketDataProvider;
+                else
+                    mdp = new CALMarketDataProvider(UserId, Password, false);
+
                 List<Result> lst = new List<Result>();
                 e.Result = lst;
                 doQuery(lst, mdp, CALInstrumentCategory.STOCKOPTION);
@@ -306,7 +306,7 @@ namespace SymbolLookup
             }
             finally
             {
-                if (MarketDataProvider == null)
+                if (MarketDataProvider == null && mdp != null)
                     mdp.Dispose();
             }
         }

@@ -67,6 +67,9 @@ namespace SymbolLookup.Tests
 
         LookUpEdit Edit => (LookUpEdit)control.Controls[0];
 
+        string Error => ((ErrorProvider)typeof(SymbolLookupControl)
+            .GetField("errorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control)).GetError(Edit);
+
         string[] Listed() =>
             ((DataTable)Edit.Properties.DataSource).DefaultView.Cast<DataRowView>().Select(row => (string)row["Symbol"]).ToArray();
 
@@ -197,12 +200,24 @@ namespace SymbolLookup.Tests
             file = Path.Combine(dir, "missing", "Symbols.xml");
             Host();
             WaitForLoad();
-            var errors = (ErrorProvider)typeof(SymbolLookupControl)
-                .GetField("errorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
 
-            Assert.That(errors.GetError(Edit), Does.Contain(file));
+            Assert.That(Error, Does.Contain(file));
             Edit.Text = "A";
-            Assert.That(errors.GetError(Edit), Is.Empty);
+            Assert.That(Error, Is.Empty);
+
+            // A provider that cannot be opened: the stand-in's symbols.txt is out of reach.
+            string symbols = Path.Combine(TestContext.CurrentContext.TestDirectory, "symbols.txt");
+            File.Move(symbols, symbols + ".away");
+            try
+            {
+                Host();
+                WaitForLoad();
+            }
+            finally
+            {
+                File.Move(symbols + ".away", symbols);
+            }
+            Assert.That(Error, Does.StartWith("Can't load new symbols: "));
         }
 
         [Test]
