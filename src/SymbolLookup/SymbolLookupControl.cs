@@ -221,9 +221,9 @@ namespace SymbolLookup
             object[] valueArray = new object[dt.Columns.Count];
 
             valueArray[dt.SymbolColumn.Ordinal] = s.symbol;
-            valueArray[dataSet1.Symbols.DescriptionColumn.Ordinal] = s.desc;
+            valueArray[dt.DescriptionColumn.Ordinal] = s.desc;
 
-            DataSet1.SymbolsRow dr = (DataSet1.SymbolsRow)dataSet1.Symbols.LoadDataRow(valueArray, false);
+            dt.LoadDataRow(valueArray, false);
         }
 
         protected override void Dispose(bool disposing)
