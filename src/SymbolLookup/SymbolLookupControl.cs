@@ -197,9 +197,8 @@ namespace SymbolLookup
 
         private void WriteFile()
         {
-            var fileName = SymbolsFile;
-            if (string.IsNullOrEmpty(fileName)) return;
-            if (!File.Exists(fileName))
+            if (string.IsNullOrEmpty(SymbolsFile)) return;
+            if (!File.Exists(SymbolsFile))
             {
                 dataSet1.Symbols.WriteXml(SymbolsFile);
                 File.SetAttributes(SymbolsFile, FileAttributes.Hidden);
