@@ -142,7 +142,7 @@ namespace SymbolLookup
         string lastFiredSymbol;
         private void FireNewSymbol(bool bCheckIfSameAsLast)
         {
-            if (string.IsNullOrEmpty(lookUpEdit1.Text) || string.IsNullOrWhiteSpace(lookUpEdit1.Text))
+            if (string.IsNullOrWhiteSpace(lookUpEdit1.Text))
             {
             }
             else
